@@ -1,0 +1,54 @@
+using System.Collections;
+
+namespace StartupShell
+{
+	public class SSItemCollection:CollectionBase 
+	{
+		
+		public SSItem this[int nIndex]
+		{
+			get {
+				// An index out of range throws ArgumentOutOfRangeException.
+				return (SSItem)List[nIndex];
+			}
+		}
+
+		public SSItem Add(string name)
+		{
+			SSItem i = null;
+			if ((i=Find(name))==null)
+			{
+				i = new SSItem(name);
+				List.Add(i);
+			}
+			return i;
+		}
+		public void Remove(string name)
+		{
+			SSItem i = null;
+			if ((i=Find(name))!=null)
+			{
+				List.Remove(i);
+			}
+		}
+		public void Clear()
+		{
+			List.Clear();
+		}
+		/// <summary>
+		/// Find never returns null. A name not in the list gets a new SSItem appended, which is
+		/// then returned. Names are matched exactly, case included, against id.
+		/// </summary>
+		public SSItem Find(string name)
+		{
+			foreach (SSItem i in this)
+			{
+				if (i.id == name)
+					return i;
+			}
+			SSItem j = new SSItem(name);
+			List.Add(j);
+			return j;
+		}
+	}
+}
