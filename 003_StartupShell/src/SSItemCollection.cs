@@ -36,8 +36,8 @@ namespace StartupShell
 			List.Clear();
 		}
 		/// <summary>
-		/// Find never returns null. A name not in the list gets a new SSItem appended, which is
-		/// then returned. Names are matched exactly, case included, against id.
+		/// Returns the item whose id is name, or null when the list holds none. Names are matched
+		/// exactly, case included, against id.
 		/// </summary>
 		public SSItem Find(string name)
 		{
@@ -46,9 +46,7 @@ namespace StartupShell
 				if (i.id == name)
 					return i;
 			}
-			SSItem j = new SSItem(name);
-			List.Add(j);
-			return j;
+			return null;
 		}
 	}
 }

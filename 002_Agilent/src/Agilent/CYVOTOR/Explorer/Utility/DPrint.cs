@@ -145,7 +145,7 @@ namespace Agilent.CYVOTOR.Explorer.Utility
             if (!m_ids[id]) return;
 
             if (m_Console) { Console.Write(s); }
-            // The port is created on first use by COMPort with the default settings above.
+            // The port is created and opened on first use by COMPort with the default settings above.
             if (m_Serial) { COMPort.Write(s); }
             if (m_Socket != null)
             {
@@ -241,7 +241,10 @@ namespace Agilent.CYVOTOR.Explorer.Utility
             get
             {
                 if (m_SerialPort == null)
+                {
                     m_SerialPort = new SerialPort(m_comport, m_baudrate, m_parity, m_databits, m_stopbits);
+                    m_SerialPort.Open();
+                }
 
                 return m_SerialPort;
             }
