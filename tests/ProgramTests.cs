@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -131,6 +134,62 @@ namespace Tests
             Assert.Equal("a", File.ReadAllText("/Hard Disk/a.txt"));
             Assert.Equal("b", File.ReadAllText("/Hard Disk/b.txt"));
             Assert.Equal("\\Storage Card\n\\Storage Card\\N9912A_A.01\nN9912A\n", File.ReadAllText("/UserData/FWInstall/ROOTPACKAGEINFO.TXT"));
+        }
+    }
+
+    public class CheckForInstallTests : DeviceTest
+    {
+        static bool InstallerRunning()
+        {
+            foreach (string process in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    if (File.ReadAllText(process + "/cmdline").Contains("PackageInstaller.exe"))
+                        return true;
+                }
+                catch (IOException) { }
+            }
+            return false;
+        }
+
+        [Fact]
+        public void ProceedMarkerAfterPromptReturnsOneAndInstalls()
+        {
+            Package("/Storage Card/N9912A_A.01", "Hard Disk/App/a.txt", "app");
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 13000);
+            listener.Start();
+            try
+            {
+                using (Process check = Start("CheckForInstall.exe", ""))
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (StreamReader splash = new StreamReader(client.GetStream()))
+                {
+                    Assert.Equal("<PMSG=ON,Checking for Firmware Upgrade Package on \\sD Card/>", splash.ReadLine());
+                    Assert.StartsWith("<PMSG=ON,Found Firmware Upgrade Package ", splash.ReadLine());
+                    for (int i = 0; i < 300 && !File.Exists("/Temp/.fwinstall_prompting"); i++)
+                        Thread.Sleep(100);
+                    File.Create(Proceed).Close();
+
+                    Assert.True(check.WaitForExit(60000));
+                    Assert.Equal(1, check.ExitCode);
+                }
+                for (int i = 0; i < 300 && InstallerRunning(); i++)
+                    Thread.Sleep(100);
+                Assert.False(InstallerRunning());
+                Assert.Equal("app", File.ReadAllText("/Hard Disk/App/a.txt"));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void NoPackageReturnsZeroWithoutInstaller()
+        {
+            Assert.Equal(0, Run("CheckForInstall.exe", ""));
+            Assert.False(File.Exists("/Temp/.fwinstall_prompting"));
         }
     }
 }
