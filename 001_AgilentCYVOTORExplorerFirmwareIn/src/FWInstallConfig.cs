@@ -25,10 +25,8 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
 
         public FWInstallConfig()
         {
-            if (!Directory.Exists(m_LogDir))
-            {
-                Directory.CreateDirectory(m_LogDir);
-            }
+            // Makes the log folder when it is missing.
+            Directory.CreateDirectory(m_LogDir);
             // Saving the root package needs 100 KB free on the log folder's volume.
             m_LogDirVolumeFull = new OpenNETCF.IO.DriveInfo(m_LogDir).AvailableFreeSpace < 100 * 1024;
         }

@@ -21,7 +21,6 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
         public InstallerReport m_report = new InstallerReport();
         // Seconds left before the install starts; -1 waits for Install or the proceed marker.
         public int m_countdown;
-        public bool m_started = false;
 
         private Label m_statusLabel = new Label();
         private ProgressBar m_progressBar = new ProgressBar();
@@ -68,12 +67,9 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
             Shown += new EventHandler(TimerTick);
         }
 
+        // Install stops the timer, so this runs only while the install waits to start.
         private void TimerTick(object sender, EventArgs e)
         {
-            if (m_started)
-            {
-                return;
-            }
             if (m_countdown == 0 || File.Exists(ProceedFile))
             {
                 Install();
@@ -114,7 +110,6 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
 
         private void Install()
         {
-            m_started = true;
             m_timer.Enabled = false;
             m_installButton.Enabled = false;
             m_cancelButton.Enabled = false;
@@ -143,14 +138,17 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                 {
                     foreach (ZipArchiveEntry entry in archive.Entries)
                     {
+                        string path = DevicePath(entry);
                         // An entry without a name is a folder.
-                        Directory.CreateDirectory(entry.Name.Length == 0 ? DevicePath(entry) : Path.GetDirectoryName(DevicePath(entry)));
-                        if (entry.Name.Length != 0)
+                        if (entry.Name.Length == 0)
                         {
-                            using (Stream source = entry.Open(), target = File.Create(DevicePath(entry)))
-                            {
-                                source.CopyTo(target);
-                            }
+                            Directory.CreateDirectory(path);
+                            continue;
+                        }
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        using (Stream source = entry.Open(), target = File.Create(path))
+                        {
+                            source.CopyTo(target);
                         }
                     }
                 }
