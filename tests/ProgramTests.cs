@@ -74,7 +74,7 @@ namespace Tests
             Directory.CreateDirectory("/Hard Disk/Old");
             File.WriteAllText("/Hard Disk/Old/x.txt", "old");
 
-            Assert.Equal(255, Run("PackageInstaller.exe", "/S 0 /CLEAN \"\\Hard Disk\\Old\" \"\\Storage Card\\N9912A_A.01\""));
+            Assert.Equal(255, Run("PackageInstaller.exe", "/S 0 /CLEAN \"\\Hard Disk\\Old\" \"\\Storage Card\\N9912A_A.01\" /CHKSIZE \\UserData=1"));
 
             Assert.Equal("app", File.ReadAllText("/Hard Disk/App/a.txt"));
             Assert.Equal("cfg", File.ReadAllText("/UserData/Cfg/b.txt"));
@@ -88,6 +88,10 @@ namespace Tests
         public void CancelsWithoutPackageOrSwitchValue()
         {
             Assert.Equal(0, Run("PackageInstaller.exe", "/S 0 /SELECTOR N9912A"));
+            Assert.True(File.Exists(Cancelled));
+
+            File.Delete(Cancelled);
+            Assert.Equal(0, Run("PackageInstaller.exe", "/S 0"));
             Assert.True(File.Exists(Cancelled));
 
             File.Delete(Cancelled);
@@ -139,18 +143,18 @@ namespace Tests
 
     public class CheckForInstallTests : DeviceTest
     {
-        static bool InstallerRunning()
+        static int InstallerPid()
         {
             foreach (string process in Directory.GetDirectories("/proc"))
             {
                 try
                 {
                     if (File.ReadAllText(process + "/cmdline").Contains("PackageInstaller.exe"))
-                        return true;
+                        return int.Parse(Path.GetFileName(process));
                 }
                 catch (IOException) { }
             }
-            return false;
+            return 0;
         }
 
         [Fact]
@@ -174,14 +178,29 @@ namespace Tests
                     Assert.True(check.WaitForExit(60000));
                     Assert.Equal(1, check.ExitCode);
                 }
-                for (int i = 0; i < 300 && InstallerRunning(); i++)
+                for (int i = 0; i < 300 && InstallerPid() != 0; i++)
                     Thread.Sleep(100);
-                Assert.False(InstallerRunning());
+                Assert.Equal(0, InstallerPid());
                 Assert.Equal("app", File.ReadAllText("/Hard Disk/App/a.txt"));
             }
             finally
             {
                 listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void InstallerEndingWithoutMarkerReturnsZero()
+        {
+            Package("/Storage Card/N9912A_A.01", "Hard Disk/App/a.txt", "app");
+            using (Process check = Start("CheckForInstall.exe", ""))
+            {
+                for (int i = 0; i < 300 && !File.Exists("/Temp/.fwinstall_prompting"); i++)
+                    Thread.Sleep(100);
+                Process.GetProcessById(InstallerPid()).Kill();
+
+                Assert.True(check.WaitForExit(60000));
+                Assert.Equal(0, check.ExitCode);
             }
         }
 

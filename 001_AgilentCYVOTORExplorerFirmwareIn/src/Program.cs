@@ -40,7 +40,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                         "[/CHKSIZE <folder=freeMB> \n");
             // Usage also leaves the cancelled marker, so every path that prints it tells other
             // tools the install did not go ahead.
-            File.Create("\\Temp\\.fwinstall_cancelled");
+            File.Create("\\Temp\\.fwinstall_cancelled").Close();
         }
 
         public static FileInfo SearchForPackages(FWInstallConfig installArgs)
@@ -71,10 +71,10 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                             }
                         }
                     }
-                    // A file named exactly as the model is accepted only when no "_A" package was
-                    // found and the exact-name lookup returns a single match. Once fi is set,
-                    // later drives still add "_A" candidates but skip this fallback.
-                    if(fi == null){
+                    // A file named exactly as the model is accepted only when a model was given, no
+                    // "_A" package was found and the exact-name lookup returns a single match. Once fi
+                    // is set, later drives still add "_A" candidates but skip this fallback.
+                    if(fi == null && installArgs.m_Model != null){
                         searchResults = dirinfo.GetFiles(installArgs.m_Model);
                         if(searchResults.Length == 1){
                             fi = searchResults[0];
@@ -101,7 +101,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
             File.Delete("\\Temp\\.fwinstall_proceed");
             if(!File.Exists("\\Temp\\.fwinstall_prompting"))
             {
-                File.Create("\\Temp\\.fwinstall_prompting");
+                File.Create("\\Temp\\.fwinstall_prompting").Close();
             }
 
             FWInstallConfig installArgs = new FWInstallConfig();
@@ -116,7 +116,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                 Console.WriteLine("*  Please delete some files and try again                       *");
                 Console.WriteLine("*****************************************************************");
                 Thread.Sleep(30 * 1000);
-                File.Create("\\Temp\\.fwinstall_cancelled");
+                File.Create("\\Temp\\.fwinstall_cancelled").Close();
                 return installArgs.m_exitAction;
                 
             }
@@ -231,6 +231,19 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                     installArgs.m_CleanFolders = Args[i].Split(new char[] { ',' });
                     i++;
                 }
+                else if (Args[i].ToUpper().CompareTo("/CHKSIZE") == 0)
+                {
+                    // Taken with its value, so neither is read as a package file; the free space
+                    // it names is not checked here.
+                    i++;
+                    if (i == Args.Length)
+                    {
+                        Console.WriteLine("Not enough command line args");
+                        Usage();
+                        return 0;
+                    }
+                    i++;
+                }
                 else // Passed a package file, add it to the list
                 {
                     installArgs.m_PackageList.Add(Args[i]);
@@ -267,7 +280,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
             // cancels.
             if (installArgs.m_PackageList.Count == 0 && installArgs.m_startMode != -1)
             {
-                File.Create("\\Temp\\.fwinstall_cancelled");
+                File.Create("\\Temp\\.fwinstall_cancelled").Close();
                 return 0;
             }
             Application.Run(new FWInstallForm(installArgs));
@@ -275,7 +288,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
             // tools.
             if(installArgs.m_exitAction>=0)
             {
-                File.Create("\\Temp\\.fwinstall_cancelled");
+                File.Create("\\Temp\\.fwinstall_cancelled").Close();
             }
             return installArgs.m_exitAction;
         }

@@ -23,8 +23,7 @@ namespace CheckForInstall
             DPrint.EnableSocket(null, 13000);
 
             // The socket stays open for the whole check so splash-screen status messages reach the
-            // listener; CheckFWUpgrade can block indefinitely waiting for the installer's marker
-            // files.
+            // listener; CheckFWUpgrade waits for the installer's marker files while it runs.
             bool fwUpgrade = CheckFWUpgrade();
             DPrint.CloseSocket();
             return (fwUpgrade) ? 1 : 0;
@@ -168,17 +167,20 @@ namespace CheckForInstall
             File.Delete(cancelledFile);
             File.Delete(proceedFile);
 
-            Process.Start(startInfo);
+            Process installer = Process.Start(startInfo);
 
-            // Wait for FW install Prompt
-            while (!File.Exists(promptedFile))
+            // Wait for FW install Prompt, or for an installer that ended before prompting
+            while (!File.Exists(promptedFile) && !installer.HasExited)
             {
                 Thread.Sleep(1000);
             }
 
             for (;;)
             {
-                // Wait for cancel (e.g. from user) or proceed (e.g. from remote tcl command)
+                // Wait for cancel (e.g. from user) or proceed (e.g. from remote tcl command).
+                // Whether the installer has ended is read first, so a marker it wrote as it
+                // ended is still seen; an installer that ended without either did not install.
+                bool exited = installer.HasExited;
                 if (File.Exists(cancelledFile))
                 {
                     return false;
@@ -186,6 +188,10 @@ namespace CheckForInstall
                 if (File.Exists(proceedFile))
                 {
                     return true;
+                }
+                if (exited)
+                {
+                    return false;
                 }
                 Thread.Sleep(1000);
             }
