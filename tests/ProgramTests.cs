@@ -19,6 +19,7 @@ namespace Tests
         static readonly string[] Drives = { "/Temp", "/Storage Card", "/Hard Disk", "/UserData" };
         protected const string Cancelled = "/Temp/.fwinstall_cancelled";
         protected const string Proceed = "/Temp/.fwinstall_proceed";
+        protected const string Prompting = "/Temp/.fwinstall_prompting";
 
         public DeviceTest()
         {
@@ -171,7 +172,7 @@ namespace Tests
                 {
                     Assert.Equal("<PMSG=ON,Checking for Firmware Upgrade Package on \\sD Card/>", splash.ReadLine());
                     Assert.StartsWith("<PMSG=ON,Found Firmware Upgrade Package ", splash.ReadLine());
-                    for (int i = 0; i < 300 && !File.Exists("/Temp/.fwinstall_prompting"); i++)
+                    for (int i = 0; i < 300 && !File.Exists(Prompting); i++)
                         Thread.Sleep(100);
                     File.Create(Proceed).Close();
 
@@ -195,7 +196,7 @@ namespace Tests
             Package("/Storage Card/N9912A_A.01", "Hard Disk/App/a.txt", "app");
             using (Process check = Start("CheckForInstall.exe", ""))
             {
-                for (int i = 0; i < 300 && !File.Exists("/Temp/.fwinstall_prompting"); i++)
+                for (int i = 0; i < 300 && !File.Exists(Prompting); i++)
                     Thread.Sleep(100);
                 Process.GetProcessById(InstallerPid()).Kill();
 
@@ -208,7 +209,7 @@ namespace Tests
         public void NoPackageReturnsZeroWithoutInstaller()
         {
             Assert.Equal(0, Run("CheckForInstall.exe", ""));
-            Assert.False(File.Exists("/Temp/.fwinstall_prompting"));
+            Assert.False(File.Exists(Prompting));
         }
     }
 }
