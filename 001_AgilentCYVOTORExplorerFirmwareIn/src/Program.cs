@@ -25,7 +25,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
             DONE_ERROR=3
         };
         public Stage m_Stage;
-        public InstallerReport.State m_State;
+        public State m_State;
         public int m_progress;
     }
 
@@ -160,19 +160,19 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                             // The file holds up to three lines: root media, root package, then
                             // model. Missing lines read as null, and any failure to open or read
                             // leaves the earlier values untouched.
-                            StreamReader sw = new StreamReader(installArgs.m_LogDir + "ROOTPACKAGEINFO.TXT");
+                            StreamReader sr = new StreamReader(installArgs.m_LogDir + "ROOTPACKAGEINFO.TXT");
 
-                            installArgs.m_rootMedia = sw.ReadLine();
-                            installArgs.m_rootPackage = sw.ReadLine();
+                            installArgs.m_rootMedia = sr.ReadLine();
+                            installArgs.m_rootPackage = sr.ReadLine();
 
                             try
                             {
-                                installArgs.m_Model = sw.ReadLine();
+                                installArgs.m_Model = sr.ReadLine();
                             }
                             catch
                             {
                             }
-                            sw.Close();
+                            sr.Close();
                         }
                         catch (System.Exception )
                         {

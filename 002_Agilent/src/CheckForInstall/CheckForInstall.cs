@@ -57,7 +57,7 @@ namespace CheckForInstall
             string[] searchLocations = { @"\Storage Card", @"\Hard Disk" };
             // Display names shown on the splash screen; index i must line up with searchLocations,
             // numLoops and sleepTimes.
-            string[] joyButtons = { @"\sD Card", "USB Disk" };
+            string[] locationNames = { @"\sD Card", "USB Disk" };
 
             //
             // Number of times to try and search
@@ -81,7 +81,7 @@ namespace CheckForInstall
             FileInfo file = null;
             for (int i = 0; i < searchLocations.Length; i++)
             {
-                SplashScreen.StatusMsg = "Checking for Firmware Upgrade Package on " + joyButtons[i];
+                SplashScreen.StatusMsg = "Checking for Firmware Upgrade Package on " + locationNames[i];
 
                 // The first location is probed up to 2 times at 100 ms intervals, the second up to
                 // 5 times at 500 ms, to allow for a card that is still mounting.

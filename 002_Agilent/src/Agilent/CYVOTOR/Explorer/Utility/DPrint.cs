@@ -18,8 +18,8 @@ namespace Agilent.CYVOTOR.Explorer.Utility
         private static bool m_Serial = false;
         private static bool m_Console = false;
         /// <summary>
-        /// Only the Console and Serial flags gate output; this flag is set but never read by the
-        /// code shown.
+        /// Only the Console and Serial flags gate output; this flag is set by EnableDebugTrace
+        /// but never read.
         /// </summary>
         private static bool m_DebugOutput = true;
         private static TextWriter m_Socket = null;
