@@ -160,7 +160,7 @@ namespace Agilent.CYVOTOR.Explorer.FirmwareInstall
                             // The file holds up to three lines: root media, root package, then
                             // model. Missing lines read as null, and any failure to open or read
                             // leaves the earlier values untouched.
-                            StreamReader sr = new StreamReader(installArgs.m_LogDir + "ROOTPACKAGEINFO.TXT");
+                            StreamReader sr = new StreamReader(installArgs.m_LogDir + infoFile);
 
                             installArgs.m_rootMedia = sr.ReadLine();
                             installArgs.m_rootPackage = sr.ReadLine();
